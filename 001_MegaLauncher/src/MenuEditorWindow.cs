@@ -299,7 +299,10 @@ public sealed class MenuEditorWindow : Window
         // Covers an empty list or no selection. The fields are cleared and a placeholder preview
         // is shown, and updating is reset before the early return.
         if (i<0 || i>=items.Count){ name.Text=""; icon.SelectedIndex=-1; previewName.Text="메뉴 없음"; previewGlyph.Text="\uE8B7"; updating=false; return; }
-        name.Text = items[i].Name; previewName.Text = items[i].Name; previewGlyph.Text = items[i].Glyph;
+        // The box is left as it is while it already holds this name, so typing a space (which
+        // ApplyName trims away) neither loses it nor moves the caret.
+        if (name.Text.Trim() != items[i].Name) name.Text = items[i].Name;
+        previewName.Text = items[i].Name; previewGlyph.Text = items[i].Glyph;
         int v = Array.FindIndex(Icons, x => x.Glyph == items[i].Glyph);
         // An unknown glyph shows entry 6 in the combo but is not overwritten. ApplyIcon does not
         // run while updating is true, so the item keeps its own glyph until the user picks one.

@@ -43,6 +43,8 @@ public static class Program
         // This runs as the uninstaller copied into the install folder, so the base directory is
         // the install folder itself.
         var folder = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+        // A launcher still running from this folder would keep its files locked against rmdir.
+        StopRunningLauncher(folder);
         // The ping gives about two seconds of delay so this process can exit and release its own
         // file before rmdir removes the folder.
         var command = "/c ping 127.0.0.1 -n 3 > nul & rmdir /s /q \"" + folder + "\"";
@@ -116,6 +118,8 @@ public static class Program
                 process.WaitForExit(5000);
             }
             catch (InvalidOperationException) { continue; }
+            // A same-named process of another user or an elevated one cannot be read; it is skipped.
+            catch (System.ComponentModel.Win32Exception) { continue; }
             finally { process.Dispose(); }
         }
     }

@@ -303,10 +303,10 @@ public sealed class MenuEditorWindow : Window
         // ApplyName trims away) neither loses it nor moves the caret.
         if (name.Text.Trim() != items[i].Name) name.Text = items[i].Name;
         previewName.Text = items[i].Name; previewGlyph.Text = items[i].Glyph;
-        int v = Array.FindIndex(Icons, x => x.Glyph == items[i].Glyph);
+        int iconIndex = Array.FindIndex(Icons, x => x.Glyph == items[i].Glyph);
         // An unknown glyph shows entry 6 in the combo but is not overwritten. ApplyIcon does not
         // run while updating is true, so the item keeps its own glyph until the user picks one.
-        icon.SelectedIndex = v < 0 ? 6 : v;
+        icon.SelectedIndex = iconIndex < 0 ? 6 : iconIndex;
         updating=false;
     }
 
